@@ -6,7 +6,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 
 using PELVAVAN.HelpClasses;
-using FilesManager;
+using static PELVAVAN.FilesManager;
 using PELVAVAN.MainObjects;
 using PELVAVAN.MainObjects.Renaming;
 using PELVAVAN.MainObjects.Savers;
@@ -132,7 +132,7 @@ namespace PELVAVAN
             }
             else
             {
-               string errorLog = string.Format(Properties.Resources.ExecutionErrorMessage_format, error.Message);
+               string errorLog = string.Format(Properties.Resources.ExecutionErrorMessage_format, Properties.Resources.CantProcessFiles, fileData.Name, error.Message);
                addToLog_(errorLog);
                Task.report.addMessage(error.Message);
 
@@ -163,7 +163,7 @@ namespace PELVAVAN
             }
             else
             {
-               string errorLog = string.Format(Properties.Resources.ExecutionErrorMessage_format, error.Message);
+               string errorLog = string.Format(Properties.Resources.ExecutionErrorMessage_format, Properties.Resources.CantProcessFiles, fileData.Name, error.Message);
                addToLog_(errorLog);
                Task.report.addMessage(error.Message);
 
@@ -244,14 +244,14 @@ namespace PELVAVAN
       /// Chooses the saver from the project's destination settings. When copying is disabled, files
       /// are renamed in place.
       /// </summary>
-      private IFileSaver createFileSaver_(RenamingReport report)
+      private MainObjects.IFileSaver createFileSaver_(RenamingReport report)
       {
          ProjectSettings.DestinationCopyFolder folderData = 
             SettingsManager.Instance.ProjectSettings.DestinationFolder;
 
          if ( folderData.IsEnableDestinationCopyFolder )
          {
-            if ( folderData.FolderType == ProjectSettings.DestinationFolderType.SelectedFolder )
+            if ( folderData.FolderType == ProjectSettings.DestinationFolderType.CustomFolder )
             {
                // The selected destination folder is created up front if missing, so the copy saver
                // always gets an existing directory.
@@ -338,7 +338,7 @@ namespace PELVAVAN
                   parentWindow.TaskbarItemInfo.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Error;
                   ExceptionsLog.ErrorToMessageBox(this, Properties.Resources.CantProcessFiles + "\n" + exception.Message);
                   StopWorking();
-                  FilesManager.FilesManager.Instance.OnFilesProcessed(ex);
+                  FilesManager.Instance.OnFilesProcessed(ex);
 
                }), exception);
 
@@ -347,7 +347,7 @@ namespace PELVAVAN
 
          Dispatcher.BeginInvoke(new Action<ProcessManager.RenameResult>(res =>
             {
-               FilesManager.FilesManager.Instance.OnFilesProcessed(result);
+               FilesManager.Instance.OnFilesProcessed(result);
 
             }), result);
       }

@@ -1595,7 +1595,7 @@ namespace PELVAVAN {
       if (null == panel_)
         return;
 
-      this.statusBarInformer.Status = isValidData ? ApplicationStatusEnum.Ready : ApplicationStatusEnum.Error;
+      this.statusBarInformer.Status = isValidData ? ApplicationStatusEnum.READY : ApplicationStatusEnum.ERROR;
 
       List<FilesManager.FileInfoData> visibleFiles = new List<FilesManager.FileInfoData>();
 

@@ -89,6 +89,7 @@ namespace PELVAVAN
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            showCustomPositionGroupBox_(chkBoxDestinationFolder.IsChecked.Value);
         }
         private void Cancel_Click(object sender, RoutedEventArgs e)
 		{

@@ -66,10 +66,9 @@ namespace PELVAVAN.HelpClasses
             {
                return 1 == Interlocked.Exchange(ref isSessionEnding_, isSessionEnding_);
             }
-            // The setter writes isClosingScript_, while the getter reads isSessionEnding_.
             set
             {
-               Interlocked.Exchange(ref isClosingScript_, ( value ? 1 : 0 ));
+               Interlocked.Exchange(ref isSessionEnding_, ( value ? 1 : 0 ));
             }
         }
       

@@ -39,7 +39,7 @@ namespace PELVAVAN.HelpClasses
         {
             get
             {
-                var dest = PELVAVAN.MainObjects.GeneralObjects.SettingsManager.ProjectSettings.DestinationFolder;
+                var dest = GeneralObjects.SettingsManager.ProjectSettings.DestinationFolder;
 
                 if (!dest.IsEnableDestinationCopyFolder)
                     return "the same as source folder";
@@ -110,8 +110,8 @@ namespace PELVAVAN.HelpClasses
         {
             try
             {
-                MainObjects.GeneralObjects.FilesManager.Files.CollectionChanged += FilesCollectionChanged;
-                MainObjects.InteropServices.ErrorInGUIOccurEvent += ErrorInGUIOccur;
+                GeneralObjects.FilesManager.Files.CollectionChanged += FilesCollectionChanged;
+                InteropServices.ErrorInGUIOccurEvent += ErrorInGUIOccur;
                 IsAddedNotifiers = true;
                 Status = ApplicationStatusEnum.READY;
             }
@@ -132,8 +132,8 @@ namespace PELVAVAN.HelpClasses
 
             // Every file not marked as processed successfully counts as a fault, including ones
             // that were never processed.
-            int success_count = MainObjects.GeneralObjects.FilesManager.Files.Aggregate(0, (sum, fileinfo) => fileinfo.IsFileProcessedSuccess ? ++sum : sum);
-            int fault_count = MainObjects.GeneralObjects.FilesManager.Files.Count - success_count;
+            int success_count = GeneralObjects.FilesManager.Files.Aggregate(0, (sum, fileinfo) => fileinfo.IsFileProcessedSuccess ? ++sum : sum);
+            int fault_count = GeneralObjects.FilesManager.Files.Count - success_count;
             string msg = "";
 
             if (fault_count == 0)

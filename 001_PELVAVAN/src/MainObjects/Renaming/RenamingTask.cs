@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
-using FilesManager;
+using static PELVAVAN.FilesManager;
 using PELVAVAN.HelpClasses;
 using PELVAVAN.MainObjects.Savers;
 
@@ -38,7 +38,7 @@ namespace PELVAVAN.MainObjects.Renaming
 		/// <summary>
 		/// Объект синхронизации
 		/// </summary>
-		public FilesManager.Sync syncObject;
+		public Renaming.Sync syncObject;
 
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace PELVAVAN.MainObjects.Savers
 	/// <summary>
 	/// Класс для сохранения имён                                                                
 	/// </summary>                                                                               
-	class FileSaver : IFileSaver
+	class FileSaver : MainObjects.IFileSaver
 	{
 		/// <summary>
 		/// Exceptions from DoFile reach the caller with their stack intact.

@@ -9,7 +9,7 @@ namespace PELVAVAN.MainObjects.Savers
     /// Copies each renamed file into a named subfolder under its source folder, leaving the
     /// original in place.
     /// </summary>
-    class FileSubDirCopySaver : IFileSaver
+    class FileSubDirCopySaver : MainObjects.IFileSaver
     {
         private string SubStringName { get; set; }
 

@@ -1,4 +1,3 @@
-using FilesManager;
 
 namespace PELVAVAN.MainObjects.Savers
 {
