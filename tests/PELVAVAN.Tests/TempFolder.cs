@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 
+// The program's singletons (VariablesManager, FilesManager, the settings) are not made for threads.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PELVAVAN.Tests
 {
     /// <summary>
@@ -17,7 +20,7 @@ namespace PELVAVAN.Tests
         public string Path { get; private set; }
 
         /// <summary>
-        /// Writes a file of the given size (or copies a test data file) and returns its path.
+        /// Writes a file of the given size and returns its path.
         /// </summary>
         public string File(string name, int size = 10)
         {
