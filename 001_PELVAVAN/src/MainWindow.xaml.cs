@@ -460,6 +460,7 @@ namespace PELVAVAN {
           sortedList.Add(GeneralObjects.ItemsManager.Items.IndexOf(item), item);
         }
         GeneralObjects.ItemsManager.cloneItems(sortedList.Values);
+        this.updateVariablesInItems_();
       }
     }
 

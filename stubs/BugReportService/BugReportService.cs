@@ -180,7 +180,11 @@ namespace BugReportService
             var service = new BugReportService(args[0], args.Length > 1 ? args[1] : "reports");
             service.Start();
             Console.WriteLine("Listening on {0}; press Enter to stop.", args[0]);
-            Console.ReadLine();
+            if (null == Console.ReadLine())
+            {
+                // No console input (started in the background): serve until the process is ended.
+                Thread.Sleep(Timeout.Infinite);
+            }
             service.Stop();
             return 0;
         }
