@@ -535,6 +535,8 @@ namespace PELVAVAN
             addToLog_(string.Format("Can't process files. Error occur: {0}", exception.Message));
             Task.report.addMessage(string.Format("Can't process files. Error occur: {0}.", exception.Message));
             InteropServices.EvaluateNewNameEvent -= evaluateFileNameHandler_;
+            // Ends the run as any other stop does, so Done can close the window.
+            StopWorking();
             ExceptionsLog.ErrorToMessageBox(exception.Message);
          }
       }

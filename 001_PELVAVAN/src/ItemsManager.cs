@@ -163,6 +163,8 @@ namespace PELVAVAN
 
 		internal void removeAllItems ()
 			{
+			// Clear gives no removed items to the handlers, so their variables are released here.
+			Singletons . VariablesManager . Instance . GarbageVariables ( Items . GetEnumerator () );
 			Items . Clear ();
 
 			GeneralObjects . MainWindowInstance . itemViewOwner . Content = null;

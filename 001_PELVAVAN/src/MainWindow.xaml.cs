@@ -103,6 +103,19 @@ namespace PELVAVAN {
     }
 
     /// <summary>
+    /// Halves the window width bound to HalfActualWidthProperty
+    /// </summary>
+    private class HalfWidthConverter : IValueConverter {
+      public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+        return (double)value / 2.0;
+      }
+
+      public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+        throw new NotSupportedException();
+      }
+    }
+
+    /// <summary>
     /// Текущий открытый скрипт
     /// </summary>
     private string scriptPath {
@@ -169,7 +182,8 @@ namespace PELVAVAN {
       binding.Source = this;
       binding.Path = new PropertyPath("ActualWidth");
       binding.Mode = BindingMode.OneWay;
-      // HalfActualWidth follows ActualWidth one way; its getter reads ActualWidth directly.
+      binding.Converter = new HalfWidthConverter();
+      // HalfActualWidth follows half of ActualWidth one way; its getter reads ActualWidth directly.
       this.SetBinding(HalfActualWidthProperty, binding);
 
       // устанавливаем корректные значения для колонок
@@ -533,6 +547,7 @@ namespace PELVAVAN {
 
     // методы, выполняемые после сохранения/загрузки
     private void OnNotSavedScript_(string sFilePath, Exception ex) {
+      this.cancelAdditionalTask_();
       this.DestroyBusyIndicator();
       ExceptionsLog.ErrorToMessageBox(Properties.Resources.CantSaveProject + ex.Message);
     }
@@ -570,6 +585,16 @@ namespace PELVAVAN {
       }
     }
 
+    /// <summary>
+    /// Drops the action that was waiting for a save that was cancelled or failed, so that a later
+    /// ordinary save does not run it.
+    /// </summary>
+    private void cancelAdditionalTask_() {
+      GlobalFlags.isOpeningScript = false;
+      GlobalFlags.isCreatingNewScript = false;
+      GlobalFlags.isClosingApplication = false;
+    }
+
     private void OnLoadedScript_(string sFilePath, List<object> objectToDeSerialize) {
       var itemsManager = objectToDeSerialize[0] as ItemsManager;
 
@@ -578,7 +603,9 @@ namespace PELVAVAN {
       }
 
       // The loaded rules are copied into the existing collection so that bindings and the
-      // CollectionChanged handler on ItemsManager.Items keep working.
+      // CollectionChanged handler on ItemsManager.Items keep working. Clear gives the handler no
+      // removed rules, so their variables are released first.
+      VariablesManager.Instance.GarbageVariables(this.ItemsManager.Items.GetEnumerator());
       this.ItemsManager.Items.Clear();
       foreach (BaseRenameItem item in itemsManager.Items) {
         this.ItemsManager.Items.Add(item);
@@ -1024,9 +1051,11 @@ namespace PELVAVAN {
       dlg.ShowDialog(this);
 
       // The dialog result is not checked; a cancelled dialog leaves FileName empty, which skips
-      // the save.
+      // the save and the action waiting for it.
       if (!string.IsNullOrEmpty(dlg.FileName)) {
         this.saveScript_(dlg.FileName);
+      } else {
+        this.cancelAdditionalTask_();
       }
     }
 
@@ -1055,8 +1084,8 @@ namespace PELVAVAN {
         }
         this.Open_();
       } else {
-        // The flag makes the open dialog appear after the save completes. If SaveAs is cancelled,
-        // the flag stays set.
+        // The flag makes the open dialog appear after the save completes. If SaveAs is cancelled
+        // or the save fails, the flag is cleared again.
         GlobalFlags.isOpeningScript = true;
         if (null == scriptPath) {
           this.SaveAs(null, null);
@@ -1577,7 +1606,7 @@ namespace PELVAVAN {
 
       if (null != e) {
         // Variables used by removed rules are released. On Reset, OldItems is usually null, so
-        // nothing is released.
+        // the code that clears the list releases them itself.
         if (NotifyCollectionChangedAction.Remove == e.Action || NotifyCollectionChangedAction.Reset == e.Action) {
           if (null != e.OldItems) {
             VariablesManager.Instance.GarbageVariables(e.OldItems.GetEnumerator());

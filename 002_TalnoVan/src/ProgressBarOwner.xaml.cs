@@ -169,15 +169,16 @@ namespace TalnoVan
 
     private double calcPercent_()
     {
-      return progressBar.Value * 100.0 / (progressBar.Maximum - progressBar.Minimum);
+      return (progressBar.Value - progressBar.Minimum) * 100.0 / (progressBar.Maximum - progressBar.Minimum);
     }
 
     private string evaluateMessage_()
     {
       if (usePercentLabel)
         return string.Format("{0}% {1}", (int)(calcPercent_()), text);
-      // Shows the value against the width of the range, both truncated to integers.
-      return string.Format("{0}/{1} {2}", (int)progressBar.Value, (int)progressBar.Maximum - (int)progressBar.Minimum, text);
+      // Shows the progress from the minimum against the width of the range, both truncated to
+      // integers.
+      return string.Format("{0}/{1} {2}", (int)(progressBar.Value - progressBar.Minimum), (int)progressBar.Maximum - (int)progressBar.Minimum, text);
     }
 
     private void cleanEvents_()

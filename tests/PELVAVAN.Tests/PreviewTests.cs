@@ -45,10 +45,10 @@ namespace PELVAVAN.Tests
 
             var inside = new AddTextItem { Prefix = "p" };
             inside.CustomPosition = new InsertTextCustomPosition { IsEnable = true, Position = "3", Text = "X" };
-            Assert.Equal("pholXiday.jpg", Preview("holiday.jpg", inside));
+            Assert.Equal("phoXliday.jpg", Preview("holiday.jpg", inside));
 
             var pastEnd = new AddTextItem();
-            pastEnd.CustomPosition = new InsertTextCustomPosition { IsEnable = true, Position = "7", Text = "X" };
+            pastEnd.CustomPosition = new InsertTextCustomPosition { IsEnable = true, Position = "8", Text = "X" };
             Assert.Equal("holiday.jpg", Preview("holiday.jpg", pastEnd));
 
             pastEnd.CustomPosition.IsAddTextToEnd = true;
@@ -76,6 +76,7 @@ namespace PELVAVAN.Tests
             Assert.Equal("aBc.txt", Preview("a--B_c.txt", new RemoveTextItem { RemoveChars = "-_" }));
             Assert.Equal("ac.txt", Preview("a--B_c.txt", new RemoveTextItem { RemoveChars = "-_b" }));
             Assert.Equal("aBc.txt", Preview("a--B_c.txt", new RemoveTextItem { RemoveChars = "-_b", RemoveChars_MatchCase = true }));
+            Assert.Equal("a--B_c.txt", Preview("a--B_c.txt", new RemoveTextItem { RemoveChars = "" }));
             Assert.Equal("img.png", Preview("img123.png", new RemoveTextItem { RemoveRegex = "[0-9]+" }));
         }
 

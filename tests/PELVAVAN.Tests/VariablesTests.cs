@@ -58,7 +58,29 @@ namespace PELVAVAN.Tests
 
             rule.Prefix = "plain";
             VariablesManager.Instance.LocateVariable(rule, rule, prefix);
-            Assert.False(VariablesManager.Instance.GetVariablesManagerForItem(rule).propertyDict.ContainsKey(prefix));
+            Assert.Null(VariablesManager.Instance.GetVariablesManagerForItem(rule));
+        }
+
+        [Fact]
+        public void VariablesOfALoadedRuleAreFoundInItsCustomPosition()
+        {
+            var rule = new AddTextItem();
+            rule.CustomPosition = new InsertTextCustomPosition { IsEnable = true, Position = "1", Text = "{Extension}_" };
+            // As MainWindow does for the rules of a loaded project or of a clone.
+            foreach (var found in Variables.RuntimeVariableSearcher.FindVariables(new BaseRenameItem[] { rule }))
+            {
+                foreach (var property in found.Value.owner_propertyInfo_List)
+                {
+                    VariablesManager.Instance.LocateVariable(found.Key, property.Key, property.Value);
+                }
+            }
+
+            using (var folder = new TempFolder())
+            {
+                var file = new FilesManager.FileInfoData(folder.File("holiday.jpg"));
+                ProcessManager.Instance.preview(new List<BaseRenameItem> { rule }, new List<FilesManager.FileInfoData> { file }, true);
+                Assert.Equal("jpg_holiday.jpg", file.NewName);
+            }
         }
 
         [Fact]

@@ -69,43 +69,47 @@ namespace PELVAVAN.HelpClasses
             // Overwrites the credentials set in the proxy branch above.
             wr.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
-            Stream rs = wr.GetRequestStream();
-
-            string formDataTemplate = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
-            // Each extra value goes out as its own form part, each preceded by a boundary line.
-            foreach (string key in nvc.Keys)
+            // The request stream and the file are closed even when a write fails.
+            using (Stream rs = wr.GetRequestStream())
             {
-                rs.Write(boundarybytes, 0, boundarybytes.Length);
-                string formitem = string.Format(formDataTemplate, key, nvc[key]);
-                byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
-                rs.Write(formitembytes, 0, formitembytes.Length);
-            }
-
-            rs.Write(boundarybytes, 0, boundarybytes.Length);
-
-            string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
-            string header = string.Format(headerTemplate, paramName, Path.GetFileName(file), contentType);
-            byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
-            rs.Write(headerbytes, 0, headerbytes.Length);
-
-            // A missing or empty path still sends the file part header, just with an empty body.
-            if (file != null && file.Length > 0 && File.Exists(file))
-            {
-                FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
-                byte[] buffer = new byte[4096];
-                int bytesRead = 0;
-                while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
+                string formDataTemplate = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
+                // Each extra value goes out as its own form part, each preceded by a boundary line.
+                foreach (string key in nvc.Keys)
                 {
-                    rs.Write(buffer, 0, bytesRead);
+                    rs.Write(boundarybytes, 0, boundarybytes.Length);
+                    string formitem = string.Format(formDataTemplate, key, nvc[key]);
+                    byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
+                    rs.Write(formitembytes, 0, formitembytes.Length);
                 }
-                fileStream.Close();
-            }
 
-            // The closing boundary ends with "--"; without it the server cannot tell the body is
-            // complete.
-            byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
-            rs.Write(trailer, 0, trailer.Length);
-            rs.Close();
+                rs.Write(boundarybytes, 0, boundarybytes.Length);
+
+                string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
+                string header = string.Format(headerTemplate, paramName, Path.GetFileName(file), contentType);
+                byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
+                rs.Write(headerbytes, 0, headerbytes.Length);
+
+                // A missing or empty path still sends the file part header, just with an empty body.
+                if (file != null && file.Length > 0 && File.Exists(file))
+                {
+                    using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
+                    {
+                        byte[] buffer = new byte[4096];
+                        int bytesRead = 0;
+                        while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
+                        {
+                            rs.Write(buffer, 0, bytesRead);
+                        }
+                        fileStream.Close();
+                    }
+                }
+
+                // The closing boundary ends with "--"; without it the server cannot tell the body is
+                // complete.
+                byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+                rs.Write(trailer, 0, trailer.Length);
+                rs.Close();
+            }
 
             WebResponse wresp = null;
             try
@@ -137,6 +141,11 @@ namespace PELVAVAN.HelpClasses
             }
             finally
             {
+                // Closing the response also closes its stream, so the connection is given back.
+                if (wresp != null)
+                {
+                    wresp.Close();
+                }
                 wr = null;
             }
         }

@@ -4,8 +4,8 @@ using System.Threading;
 namespace PELVAVAN.HelpClasses
 {
     /// <summary>
-    /// Process-wide flags stored as ints so that Interlocked can be used. Exchanging a field with
-    /// its own value reads it atomically.
+    /// Process-wide flags stored as ints so that Interlocked can be used. CompareExchange with equal
+    /// values reads a field atomically and never writes another value back.
     /// </summary>
     class GlobalFlags
     {
@@ -28,7 +28,7 @@ namespace PELVAVAN.HelpClasses
         {
             get
             {
-                return 1 == Interlocked.Exchange(ref isCreatingNewScript_, isCreatingNewScript_);
+                return 1 == Interlocked.CompareExchange(ref isCreatingNewScript_, 0, 0);
             }
             set
             {
@@ -40,7 +40,7 @@ namespace PELVAVAN.HelpClasses
         {
            get
             {
-                return 1 == Interlocked.Exchange(ref isClosingScript_, isClosingScript_);
+                return 1 == Interlocked.CompareExchange(ref isClosingScript_, 0, 0);
             }
             set
             {
@@ -52,7 +52,7 @@ namespace PELVAVAN.HelpClasses
         {
             get
             {
-                return 1 == Interlocked.Exchange(ref isOpeningScript_, isOpeningScript_);
+                return 1 == Interlocked.CompareExchange(ref isOpeningScript_, 0, 0);
             }
             set
             {
@@ -64,7 +64,7 @@ namespace PELVAVAN.HelpClasses
         {
             get
             {
-               return 1 == Interlocked.Exchange(ref isSessionEnding_, isSessionEnding_);
+               return 1 == Interlocked.CompareExchange(ref isSessionEnding_, 0, 0);
             }
             set
             {
@@ -76,7 +76,7 @@ namespace PELVAVAN.HelpClasses
         {
             get
             {
-                return 1 == Interlocked.Exchange(ref isUnhandledErrorOccur_, isUnhandledErrorOccur_);
+                return 1 == Interlocked.CompareExchange(ref isUnhandledErrorOccur_, 0, 0);
             }
             set
             {

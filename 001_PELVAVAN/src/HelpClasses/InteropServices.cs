@@ -9,13 +9,10 @@ namespace PELVAVAN.HelpClasses
    /// </summary>
    class InteropServices
    {
-      /// <summary>
-      /// Both members share the value 0, so they compare equal.
-      /// </summary>
       internal enum ReasonToStop
       {
          UserRequest   = 0,
-         Error         = 0,
+         Error         = 1,
       }
 
       internal delegate void InterruptProcessingDelegate(ReasonToStop reason);
@@ -114,10 +111,11 @@ namespace PELVAVAN.HelpClasses
       void RaiseEvent_EvaluateNewName(FilesManager.FileInfoData fileData, Exception error)
       {
          // Raise methods call handlers on the caller's thread, which is the worker thread for
-         // rename events.
-         if ( null != evaluateNewNameImpl )
+         // rename events. The field is read once, so a handler removed meanwhile can't null it.
+         EvaluateNewNameDelegate handler = evaluateNewNameImpl;
+         if ( null != handler )
          {
-            evaluateNewNameImpl(fileData, error);
+            handler(fileData, error);
          }
       }
 
@@ -156,9 +154,10 @@ namespace PELVAVAN.HelpClasses
       internal static
       void RaiseEvent_FileRenamed(FilesManager.FileInfoData fileData, Exception error)
       {
-         if ( fileRenamedImpl != null )
+         FileRenamedDelegate handler = fileRenamedImpl;
+         if ( handler != null )
          {
-            fileRenamedImpl(fileData, error);
+            handler(fileData, error);
          }
       }
 

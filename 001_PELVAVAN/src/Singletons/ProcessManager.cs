@@ -158,7 +158,7 @@ namespace PELVAVAN.Singletons
 
             startContextItems_(collection, files, isPreviewMode);
 
-            Dictionary<int, int> hashes = new Dictionary<int, int>();
+            Dictionary<string, int> hashes = new Dictionary<string, int>();
 
             for (int i = 0; i < files.Count; ++i)
             {
@@ -274,9 +274,9 @@ namespace PELVAVAN.Singletons
                 {
                     fileObj.NewLocation = fileSaver.GetNewFileLocation(fileObj);
                     var newFilePath = System.IO.Path.Combine(fileObj.NewLocation, fileObj.NewName);
-                    // Only the hash of the path is compared. Two different paths with the same
-                    // hash are also reported as duplicates.
-                    var hashCode = newFilePath.GetHashCode();
+                    // The whole target paths are compared, so only equal paths are reported as
+                    // duplicates.
+                    var hashCode = newFilePath;
 
                     if (!hashes.ContainsKey(hashCode))
                     {

@@ -131,8 +131,11 @@ namespace PELVAVAN.Singletons
 			itemVarManager.propertyDict.Remove(sourcePropertyInfo);
 
 			// The old entry for this property is already removed, so clearing all variables from
-			// the text still drops the stale mapping.
+			// the text still drops the stale mapping, and the item with its last one.
 			if (variablesInUserString == null) {
+				if (itemVarManager.propertyDict.Count == 0) {
+					itemToVariablesDict_.Remove(item);
+				}
 				return;
 			}
 

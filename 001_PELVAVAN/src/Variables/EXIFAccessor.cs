@@ -186,7 +186,7 @@ namespace PELVAVAN.Variables
             { "YCbCrPositioning", (models) => { ushort? position = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).YCbCrPositioning; if (position == null) return ""; switch ((ushort)position) { case 1: return "centered"; case 2: return "co-sited"; default: return position.ToString(); } } },
             { "XResolution", (models) => { FIURational? rat = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).XResolution; if (rat == null) return ""; return rat.ToString(); } },
             { "YResolution", (models) => { FIURational? rat = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).YResolution; if (rat == null) return ""; return rat.ToString(); } },
-            { "ResolutionUnit", (models) => { ushort? unit = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).ResolutionUnit; if (unit == null) return ""; switch ((ushort)unit) { case 2: return "inches"; case 3: return "centimeters"; default: return "centimeters"; } } },
+            { "ResolutionUnit", (models) => { ushort? unit = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).ResolutionUnit; if (unit == null) return ""; switch ((ushort)unit) { case 2: return "inches"; case 3: return "centimeters"; default: return unit.ToString(); } } },
             //Type: uint[]
             { "StripOffsets", (models) => { uint[] data = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).StripOffsets; if (data == null) return ""; return String.Join(separator, data.Select(item => item.ToString()).ToArray()); } },
             { "RowsPerStrip", (models) => { uint? rows = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).RowsPerStrip; if (rows == null) return ""; return rows.ToString(); } },
@@ -205,7 +205,7 @@ namespace PELVAVAN.Variables
             { "Make", (models) => { string str = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).Make; return str == null ? "" : str.Trim(trimmingChars); } },
             //"Model" is already a keyword for the MetadataModelObject
             { "EquipmentModel", (models) => { string str = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).EquipmentModel; return str == null ? "" : str.Trim(trimmingChars); } },
-            { "Software", (models) => { string str = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).Software; return str == null ? "" : str; } },
+            { "Software", (models) => { string str = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).Software; return str == null ? "" : str.Trim(trimmingChars); } },
             { "Artist", (models) => { string str = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).Artist; return str == null ? "" : str.Trim(trimmingChars); } },
             { "Copyright", (models) => { string[] strArr = (models[(int)MODEL_INDEX.MDM_EXIF_MAIN] as MDM_EXIF_MAIN).Copyright; if (strArr == null) return ""; var data3 = strArr.ToList().Select(str => str.Trim(trimmingChars)).ToArray<string>(); return string.Join(" ", data3); } },
         };

@@ -35,7 +35,7 @@ namespace PELVAVAN.Variables
 				if (pInfo.PropertyType.Equals(typeof(string))) {
 					props.owner_propertyInfo_List.Add(new KeyValuePair<object, PropertyInfo>(parent, pInfo));
 					
-				} else if (pInfo.PropertyType.DeclaringType != null && -1 != pInfo.PropertyType.DeclaringType.Namespace.IndexOf("PELVAVAN")) {
+				} else if (pInfo.PropertyType.Namespace != null && -1 != pInfo.PropertyType.Namespace.IndexOf("PELVAVAN")) {
 					// enter next only if we float in our namespace
 					var nextObj = pInfo.GetValue(parent, null);
 					// The nested value is passed on as is; the recursion calls GetType on it, so

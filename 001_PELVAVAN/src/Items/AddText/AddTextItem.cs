@@ -39,11 +39,12 @@ namespace PELVAVAN.Items.AddText
 
 			if ( CustomPosition . IsEnable && null != CustomPosition . Position && null != CustomPosition . Text )
 				{
-				// A position at or past the name length inserts nothing unless appending to the
-				// end is enabled; for "abc" with position 3, text is added only at the end.
-				if ( CustomPosition . PositionInt < fileObject . NewName . Length )
+				// Position is one-based: the text goes in before that character. A position past the
+				// name length inserts nothing unless appending to the end is enabled; for "abc" with
+				// position 4, text is added only at the end.
+				if ( CustomPosition . PositionInt <= fileObject . NewName . Length )
 					{
-					fileObject . NewName = fileObject . NewName . Insert ( CustomPosition . PositionInt, cpText );
+					fileObject . NewName = fileObject . NewName . Insert ( CustomPosition . PositionInt - 1, cpText );
 					}
 				else if ( CustomPosition . IsAddTextToEnd )
 					{

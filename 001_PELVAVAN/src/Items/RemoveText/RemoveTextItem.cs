@@ -116,11 +116,14 @@ namespace PELVAVAN.Items.RemoveText
 				remapping.Remap( Utils.GetPropertyName( () => RemoveChars ), ref value );
 
 				// The characters form one class, so any run of them goes: "-_" turns "a--b_c" into
-				// "abc".
-				string pattern = @"[" + Utils.RegexEscape( value ) + @"]+";
+				// "abc". No characters remove nothing.
+				if( value.Length > 0 )
+				{
+					string pattern = @"[" + Utils.RegexEscape( value ) + @"]+";
 
-				fileObject.NewName = Regex.Replace( fileObject.NewName, pattern, "", 
-													RemoveChars_MatchCase ?  RegexOptions.None : RegexOptions.IgnoreCase );
+					fileObject.NewName = Regex.Replace( fileObject.NewName, pattern, "", 
+														RemoveChars_MatchCase ?  RegexOptions.None : RegexOptions.IgnoreCase );
+				}
 			}
 
 			// Using Regex to remove file places

@@ -123,13 +123,13 @@ namespace PELVAVAN.Variables.MiscFileInfo
                 case 2:
                 // {Filename:5}
                     int start;
-                    // A non-number start yields null, while a start past the end yields an empty
-                    // string.
+                    // A non-number start yields null, while a negative start or one past the end
+                    // yields an empty string.
                     if (!int.TryParse(arguments[1], out start))
                     {
                         return null;
                     }
-                    if (filename.Length >= start)
+                    if (start >= 0 && filename.Length >= start)
                     {
                         // Start is zero-based: "holiday" with {Filename:2} gives "liday".
                         return filename.Substring(start);
@@ -225,7 +225,7 @@ namespace PELVAVAN.Variables.MiscFileInfo
                         {
                             return String.Format("{0}Mb", fInfo.SystemInfo.Length / 1048576);
                         }
-                        else if (fInfo.SystemInfo.Length < 1048576 && fInfo.SystemInfo.Length > 1024)
+                        else if (fInfo.SystemInfo.Length < 1048576 && fInfo.SystemInfo.Length >= 1024)
                         {
                             return String.Format("{0}Kb", fInfo.SystemInfo.Length / 1024);
                         }
