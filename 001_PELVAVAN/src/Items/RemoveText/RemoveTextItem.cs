@@ -116,7 +116,7 @@ namespace PELVAVAN.Items.RemoveText
 				remapping.Remap( Utils.GetPropertyName( () => RemoveChars ), ref value );
 
 				// The characters form one class, so any run of them goes: "-_" turns "a--b_c" into
-				// "abc". No characters remove nothing.
+				// "abc". An empty set of characters removes nothing.
 				if( value.Length > 0 )
 				{
 					string pattern = @"[" + Utils.RegexEscape( value ) + @"]+";
