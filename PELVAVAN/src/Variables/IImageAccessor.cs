@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Windows.Forms;
 using FreeImageAPI;
 using FreeImageAPI.Metadata;
-using GdipAlias = System.Drawing;
 
 namespace PELVAVAN.Variables
 {
