@@ -29,7 +29,6 @@ namespace FreeImageAPI
     public enum FREE_IMAGE_LOAD_FLAGS
     {
         DEFAULT = 0,
-        JPEG_FAST = 0x0001,
         LOAD_NOPIXELS = 0x8000
     }
 
@@ -127,11 +126,6 @@ namespace FreeImageAPI
             return FreeImage_GetFIFFromFilename(filename);
         }
 
-        public static bool IsFIFSupportsNoPixels(FREE_IMAGE_FORMAT fif)
-        {
-            return FreeImage_FIFSupportsNoPixels(fif);
-        }
-
         /// <summary>
         /// Loads the file in the given format, or, for FIF_UNKNOWN, in the one found from its content
         /// or else its name; format receives the format used. Throws when the file is missing or
@@ -212,7 +206,6 @@ namespace FreeImageAPI
 
         [DllImport(Library)] static extern FREE_IMAGE_FORMAT FreeImage_GetFileType(string filename, int size);
         [DllImport(Library)] static extern FREE_IMAGE_FORMAT FreeImage_GetFIFFromFilename(string filename);
-        [DllImport(Library)] static extern bool FreeImage_FIFSupportsNoPixels(FREE_IMAGE_FORMAT fif);
         [DllImport(Library)] static extern IntPtr FreeImage_Load(FREE_IMAGE_FORMAT fif, string filename, FREE_IMAGE_LOAD_FLAGS flags);
         [DllImport(Library)] static extern void FreeImage_Unload(IntPtr dib);
         [DllImport(Library)] static extern IntPtr FreeImage_GetFormatFromFIF(FREE_IMAGE_FORMAT fif);

@@ -16,7 +16,6 @@ namespace PELVAVAN.Variables
 		static internal FIBITMAP LoadFile(string filePath_, out FREE_IMAGE_FORMAT format_ )
 		{
             FREE_IMAGE_FORMAT format = FreeImageAPI.FreeImage.GetFileType(filePath_, 0);
-            FREE_IMAGE_LOAD_FLAGS freeImageLoadFlags = FREE_IMAGE_LOAD_FLAGS.JPEG_FAST;
             FREE_IMAGE_LOAD_FLAGS freeImageLoadFlagsMetaData = FREE_IMAGE_LOAD_FLAGS.LOAD_NOPIXELS;
 
             if (FREE_IMAGE_FORMAT.FIF_UNKNOWN == format)
@@ -29,7 +28,6 @@ namespace PELVAVAN.Variables
             // LOAD_NOPIXELS, which reads header and metadata only.
             if (FREE_IMAGE_FORMAT.FIF_UNKNOWN != format)
             {
-                bool bSupportsNoPixels = FreeImageAPI.FreeImage.IsFIFSupportsNoPixels(format);
                 dib = FreeImageAPI.FreeImage.LoadEx(filePath_, FREE_IMAGE_LOAD_FLAGS.DEFAULT, ref format);
             }
             else
