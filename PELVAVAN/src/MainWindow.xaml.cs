@@ -158,7 +158,7 @@ namespace PELVAVAN {
       GeneralObjects.WindowDispatcher = this.Dispatcher;
 
       // Ищем в визуальном дереве нужный объект
-      panel_ = Utils.FindVisualChildByName<VirtualizingStackPanel>(this.filesListView);
+      panel_ = Utils.FindVisualChild<VirtualizingStackPanel>(this.filesListView);
       // The previews and scroll tracking depend on this panel; without it the app cannot work, so
       // the window closes.
       if (null == panel_) {
@@ -885,7 +885,7 @@ namespace PELVAVAN {
       // The command parameter is a type name; only subclasses of BaseRenameItem are added, and
       // unknown names are ignored.
       Type t = Type.GetType(e.Parameter as string);
-      if ((Type)null != t && t.IsSubclassOf(typeof(BaseRenameItem))) {
+      if (null != t && t.IsSubclassOf(typeof(BaseRenameItem))) {
         GeneralObjects.ItemsManager.addNewItem(t);
         // Selects the new rule, which is expected to have been added at the end.
         this.itemsListView.SelectedIndex = this.itemsListView.Items.Count - 1;
@@ -1522,12 +1522,12 @@ namespace PELVAVAN {
       foreach (ListSortDirection lsd in Enum.GetValues(typeof(ListSortDirection))) {
         if (lsd.ToString().CompareTo((string)mi.Tag) == 0) {
           column.SortDirection = lsd;
-          this.filesListView_SortColumn((DataGrid)this.filesListView, column);
+          this.filesListView_SortColumn(this.filesListView, column);
           return;
         }
       }
       column.SortDirection = null;
-      this.filesListView_SortColumn((DataGrid)this.filesListView, column);
+      this.filesListView_SortColumn(this.filesListView, column);
     }
 
     /// <summary>

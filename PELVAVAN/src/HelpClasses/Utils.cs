@@ -130,12 +130,12 @@ namespace PELVAVAN.HelpClasses
         /// <summary>
         /// The first visual descendant of root (depth first) that is a T; null when there is none.
         /// </summary>
-        internal static T FindVisualChildByName<T>(DependencyObject root) where T : DependencyObject
+        internal static T FindVisualChild<T>(DependencyObject root) where T : DependencyObject
         {
             for (int index = 0; index < VisualTreeHelper.GetChildrenCount(root); index++)
             {
                 DependencyObject child = VisualTreeHelper.GetChild(root, index);
-                T found = (child as T) ?? FindVisualChildByName<T>(child);
+                T found = (child as T) ?? FindVisualChild<T>(child);
                 if (null != found)
                 {
                     return found;
