@@ -158,7 +158,7 @@ namespace PELVAVAN.Singletons
 
             startContextItems_(collection, files, isPreviewMode);
 
-            Dictionary<string, int> hashes = new Dictionary<string, int>();
+            Dictionary<string, int> newFilePaths = new Dictionary<string, int>();
 
             for (int i = 0; i < files.Count; ++i)
             {
@@ -276,18 +276,16 @@ namespace PELVAVAN.Singletons
                     var newFilePath = System.IO.Path.Combine(fileObj.NewLocation, fileObj.NewName);
                     // The whole target paths are compared, so only equal paths are reported as
                     // duplicates.
-                    var hashCode = newFilePath;
-
-                    if (!hashes.ContainsKey(hashCode))
+                    if (!newFilePaths.ContainsKey(newFilePath))
                     {
-                        hashes.Add(hashCode, i);
+                        newFilePaths.Add(newFilePath, i);
                         RaiseEvent_EvaluateNewName(fileObj, null); //used for testing
                     }
                     else
                     {
                         // Names both the current file and the earlier file that claimed the same
                         // target path.
-                        var exc = new DuplicateFileNames(new List<FilesManager.FileInfoData>() { fileObj, files.ElementAt(hashes[hashCode]) }, "Find duplicates");
+                        var exc = new DuplicateFileNames(new List<FilesManager.FileInfoData>() { fileObj, files.ElementAt(newFilePaths[newFilePath]) }, "Find duplicates");
                         RaiseEvent_EvaluateNewName(fileObj, exc); //used for testing
 
                         throw exc;
