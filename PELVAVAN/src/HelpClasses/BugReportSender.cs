@@ -100,7 +100,6 @@ namespace PELVAVAN.HelpClasses
                         {
                             rs.Write(buffer, 0, bytesRead);
                         }
-                        fileStream.Close();
                     }
                 }
 
@@ -108,7 +107,6 @@ namespace PELVAVAN.HelpClasses
                 // complete.
                 byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
                 rs.Write(trailer, 0, trailer.Length);
-                rs.Close();
             }
 
             WebResponse wresp = null;
@@ -131,12 +129,6 @@ namespace PELVAVAN.HelpClasses
             }
             catch (Exception)
             {
-                if (wresp != null)
-                {
-                    wresp.Close();
-                    wresp = null;
-                }
-
                 return false;
             }
             finally
